@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.IO;
 
 using MelviRix.Log;

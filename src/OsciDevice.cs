@@ -217,6 +217,7 @@ namespace MelviRix.Osci
                         Channels.Add(channel);
                 }
 
+                NotAllowedChannels.Clear();
                 devcount = reader.ReadInt32();
                 for (int i = 0; i < devcount && ret; i++)
                 {
