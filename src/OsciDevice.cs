@@ -324,6 +324,7 @@ namespace MelviRix.Osci
         {
             bool ret = (AcquisitionMode == dev.AcquisitionMode
                         && SampleRate == dev.SampleRate
+                        && RecordTime == dev.RecordTime
                         && PreTrigger == dev.PreTrigger
                         && LogicType == dev.LogicType);
             for (int i = 0; ret && i < Channels.Count && i < dev.Channels.Count; i++)

@@ -115,6 +115,10 @@ namespace MelviRix.Osci.Tests
             Assert.False(dev.CompareTo(other));
 
             other = OsciDevice.Clone(dev);
+            other.RecordTime = 5000;
+            Assert.False(dev.CompareTo(other));
+
+            other = OsciDevice.Clone(dev);
             other.Channels[3].OrTrigger = OrTriggerType.FALL;
             Assert.False(dev.CompareTo(other));
         }
