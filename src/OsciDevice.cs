@@ -208,8 +208,8 @@ namespace MelviRix.Osci
                 if (Enum.TryParse<MultiLogicType>(emn, out lgtype))
                     LogicType = lgtype;
                 Channels.Clear();
-                int devcount = reader.ReadInt32();
-                for (int i = 0; i < devcount && ret; i++)
+                int chcount = reader.ReadInt32();
+                for (int i = 0; i < chcount && ret; i++)
                 {
                     OsciChannel channel = new OsciChannel();
                     ret = channel.RestoreData(reader);
@@ -218,8 +218,8 @@ namespace MelviRix.Osci
                 }
 
                 NotAllowedChannels.Clear();
-                devcount = reader.ReadInt32();
-                for (int i = 0; i < devcount && ret; i++)
+                chcount = reader.ReadInt32();
+                for (int i = 0; i < chcount && ret; i++)
                 {
                     OsciChannel channel = new OsciChannel();
                     ret = channel.RestoreData(reader);
@@ -256,11 +256,11 @@ namespace MelviRix.Osci
                 if (readDat != null)
                     SampleRate = readDat.Value<long>();
 
-                JArray chDat = devDat["采集组"] as JArray;
-                if (chDat != null && chDat.Count > 0)
+                JArray groupDat = devDat["采集组"] as JArray;
+                if (groupDat != null && groupDat.Count > 0)
                 {
                     List<OsciChannel> channels = new List<OsciChannel>();
-                    JArray subChDat = chDat[0] as JArray;
+                    JArray subChDat = groupDat[0] as JArray;
                     for (int i = 0; null != subChDat && i < subChDat.Count; i++)
                     {
                         JArray chProp = subChDat[i] as JArray;
