@@ -396,8 +396,8 @@ namespace MelviRix.Osci
         public static OsciDevice CreateDemoDevice()
         {
             OsciDevice device = new OsciDevice();
-            device.SampleRate = 100000;
-            device.RecordTime = 1000000;
+            device.SampleRate = CommonDevParams.SampleRate;
+            device.RecordTime = CommonDevParams.RecordTime850;
             device.PreTrigger = 15;
             device.LogicType = MultiLogicType.OR;
             for (int i = 0; i < 4; i++)
