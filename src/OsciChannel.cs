@@ -305,12 +305,11 @@ namespace MelviRix.Osci
             ch.StoreData(writer);
             writer.Close();
             writeStream.Close();
-            byte[] data = writeStream.ToArray();
             // Saved before RestoreData, which overwrites them with ch's values.
             int tempNo = ChNo;
             int tempSubNo = SubChNo;
             string label = ChLabel;
-            MemoryStream readStream = new MemoryStream(data);
+            MemoryStream readStream = new MemoryStream(writeStream.ToArray());
             BinaryReader reader = new BinaryReader(readStream);
             RestoreData(reader);
             // 解析后还原序列，避免通道号被改变 

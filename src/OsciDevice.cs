@@ -139,7 +139,7 @@ namespace MelviRix.Osci
             // same values.
             SampleRate = CommonDevParams.SampleRate;
             RecordTime = CommonDevParams.RecordTime850;
-            PreTrigger = 10.0f;
+            PreTrigger = 10.0;
             LogicType = MultiLogicType.OR;
 
             Channels = new List<OsciChannel>();
